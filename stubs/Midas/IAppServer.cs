@@ -1,0 +1,18 @@
+// Stand-in: reemplaza el ensamblado de interoperabilidad de la biblioteca de tipos de Midas,
+// que ningún registro sirve. Declara solo los miembros AS_ que KNmRhitu implementa.
+namespace Midas
+{
+    /// <summary>
+    /// Interfaz IAppServer de Midas, con la que un ClientDataSet llama al servidor de aplicaciones.
+    /// </summary>
+    public interface IAppServer
+    {
+        object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData);
+        object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData);
+        object AS_DataRequest(string ProviderName, object Data);
+        object AS_GetProviderNames();
+        object AS_GetParams(string ProviderName, ref object OwnerData);
+        object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData);
+        void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData);
+    }
+}
