@@ -82,8 +82,8 @@ namespace KNmRhituBD
             // if channel creation throws.
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call builds a new channel. The previous one is dropped without being closed
-            // here.
+            // Each call builds a new channel. The previous one is aborted, as it may be faulted.
+            if (com != null) ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<KNmRhituBD.ServiceReference.IKNmRhituWCF>(valueA, valueB).Channel;
 
         }
@@ -145,14 +145,9 @@ namespace KNmRhituBD
                 /// Y AQUI tambien 
                 /// Actualiza o Ingresa datos a la base de datos desde el client dataset.
                 InicializaServer();
-                // TimeoutException is not a CommunicationException, so it needs its own retry
-                // clause.
-                value = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (value == null)
-                    return DBNull.Value;
-                else
-                    return value;
+                // TimeoutException is not a CommunicationException, so it needs its own clause.
+                // The server may already have applied the delta, so it is not sent again.
+                throw new System.Runtime.InteropServices.COMException(p_eTo.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -269,8 +264,7 @@ namespace KNmRhituBD
             }
             catch (TimeoutException p_eTo)
             {
-                // Unlike AS_ApplyUpdates and AS_GetRecords, a timeout here is reported to the
-                // client and not retried.
+                // Unlike AS_GetRecords, a timeout here is reported to the client and not retried.
                 throw new System.Runtime.InteropServices.COMException(p_eTo.GetType().FullName + Message);
             }
             catch (Exception e)
@@ -447,17 +441,17 @@ namespace KNmRhituBD
             }
             catch (CommunicationException p_eCom)
             {
-                // Transport errors are not thrown here. The method returns 0, puts the error text
+                // Transport errors are not thrown here. The method returns 1, puts the error text
                 // in p_txtError, and sets p_data_out to 0.
                 p_data_out = 0;
                 p_txtError = p_eCom.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException p_eTo)
             {
                 p_data_out = 0;
                 p_txtError = p_eTo.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {
@@ -686,7 +680,7 @@ namespace KNmRhituBD
         {
             try
             {
-                // pDataIN must be an object array. The retries below cast it again.
+                // pDataIN must be an object array. The retry below casts it again.
                 object[] vDatos = (object[])pDataIN;
 
                 object[] vData; 
@@ -710,12 +704,10 @@ namespace KNmRhituBD
             }
             catch (TimeoutException p_eTo)
             {
-                // A timeout is retried the same way as a communication error.
+                // A timeout reconnects like a communication error, but the server may already
+                // have run the statement, so it is not sent again.
                 InicializaServer(); 
-                object[] vData;
-                int value = com.EjecutarSQL((object[])pDataIN, out vData, out pStError);
-                pDataOUT = vData;
-                return value;
+                throw new System.Runtime.InteropServices.COMException(p_eTo.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

@@ -1,6 +1,8 @@
 namespace KNmRhituBD.Tests
 {
     using System;
+    using System.Data;
+    using System.IO;
     using System.Runtime.InteropServices;
     using Xunit;
 
@@ -14,7 +16,7 @@ namespace KNmRhituBD.Tests
         public ReconexionTests() : base(8612) { }
 
         [Fact]
-        public void AS_GetRecords_y_EjecutarSQL_reconectan_y_repiten_el_ingreso()
+        public void AS_GetRecords_reconecta_y_repite_el_ingreso()
         {
             using (var cliente = Cliente())
             {
@@ -23,12 +25,47 @@ namespace KNmRhituBD.Tests
                 object parametros = DBNull.Value;
                 cliente.AS_GetRecords("Usuarios", -1, out filas, 0, "SELECT * FROM usuarios", ref parametros, ref propietario);
                 Assert.Equal(2, filas);
+            }
+        }
+
+        [Fact]
+        public void ProgramLogin_con_el_canal_caido_devuelve_1_y_el_error()
+        {
+            using (var cliente = Cliente())
+            {
+                Reiniciar();
+                object datos;
+                string error;
+                Assert.Equal(1, cliente.ProgramLogin(new object[] { "ADMIN", "admin1" }, out datos, out error));
+                Assert.NotEmpty(error);
+            }
+        }
+
+        [Fact]
+        public void AS_ApplyUpdates_y_EjecutarSQL_reconectan_sin_reenviar_tras_un_timeout()
+        {
+            using (var cliente = Cliente())
+            {
+                object parametros = null, salida;
+                string error;
+                int errores;
+                cliente.AS_Execute("", "CREATE TABLE cargos (codigo INTEGER PRIMARY KEY, nombre TEXT)", ref parametros, ref propietario);
+                var datos = new DataSet();
+                datos.Tables.Add("cargos").Columns.Add("codigo", typeof(long));
+                datos.Tables[0].Columns.Add("nombre");
+                datos.Tables[0].Rows.Add(1L, "Jefe");
+                var delta = new StringWriter();
+                datos.WriteXml(delta, XmlWriteMode.DiffGram);
 
                 Reiniciar();
-                object salida;
-                string error;
-                Assert.Equal(0, cliente.EjecutarSQL(new object[] { "SELECT count(*) FROM programas" }, out salida, out error));
-                Assert.Equal(new object[] { 2L }, (object[])salida);
+                var e = Assert.Throws<COMException>(() => cliente.AS_ApplyUpdates("cargos", delta.ToString(), -1, out errores, ref propietario));
+                Assert.Equal("System.TimeoutExceptionEl tiempo de inactividad ha sido superado, por favor ingrese nuevamente", e.Message);
+                Reiniciar();
+                e = Assert.Throws<COMException>(() => cliente.EjecutarSQL(new object[] { "INSERT INTO cargos VALUES (2, 'Auxiliar')" }, out salida, out error));
+                Assert.Equal("System.TimeoutException  El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", e.Message);
+
+                Assert.Equal(0, cliente.EjecutarSQL(new object[] { "SELECT count(*) FROM cargos" }, out salida, out error));
+                Assert.Equal(new object[] { 0L }, (object[])salida);
             }
         }
 
