@@ -43,8 +43,8 @@ namespace KNmRhituBD
         /// Kept by Set_Appserver so InicializaServer can rebuild the channel against the same
         /// system and address.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_sistema;
+        private string g_direccion;
 
         public KNmRhitu() 
         {
@@ -58,7 +58,7 @@ namespace KNmRhituBD
             // The channel must be rebuilt before the login is replayed, because the login travels
             // over the new channel. The service contract requires a session, so a new channel
             // starts unauthenticated.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_sistema, g_direccion);
             // Only a return of 1 counts as a failed login here. Any other value lets the caller's
             // retry go ahead.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -80,8 +80,8 @@ namespace KNmRhituBD
         {
             // Store both values before creating the channel, so a later reconnect uses them even
             // if channel creation throws.
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_sistema = valueA;
+            g_direccion = valueB;
             // Each call builds a new channel. The previous one is aborted, as it may be faulted.
             if (com != null) ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<KNmRhituBD.ServiceReference.IKNmRhituWCF>(valueA, valueB).Channel;

@@ -18,14 +18,14 @@ namespace KNmRhituBD.KactusDiscovery
         /// <summary>
         /// Arma la dirección del servicio y crea el canal.
         /// </summary>
-        /// <param name="valueA">Nombre del sistema</param>
-        /// <param name="valueB">Dirección del WCF o IP (host:puerto)</param>
-        public ServiceWrapper(string valueA, string valueB)
+        /// <param name="sistema">Nombre del sistema</param>
+        /// <param name="direccion">Dirección del WCF o IP (host:puerto)</param>
+        public ServiceWrapper(string sistema, string direccion)
         {
             // Una dirección completa se usa tal cual; un host o IP se completa con el sistema.
-            string direccion = valueB.Contains("://") ? valueB : "net.tcp://" + valueB + "/" + valueA;
+            string destino = direccion.Contains("://") ? direccion : "net.tcp://" + direccion + "/" + sistema;
             // El contrato exige sesión; la seguridad de Windows no está disponible.
-            Channel = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), direccion).CreateChannel();
+            Channel = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), destino).CreateChannel();
         }
         #endregion
     }
