@@ -475,9 +475,9 @@ namespace KNmRhituBD
 
             try
             {
-                object[] pDataOut;
-                int value = com.Generic(vDatos, out pDataOut);
-                pDataOUT = pDataOut;
+                object[] vData;
+                int value = com.Generic(vDatos, out vData);
+                pDataOUT = vData;
 
                 return value;
             }
@@ -584,10 +584,10 @@ namespace KNmRhituBD
                 // clause as a COMException.
                 object[] vDatos = (object[])pArrPrograma;
 
-                object[] pDataOut;
-                com.BuscarPathProgramaArreglo(vDatos, pStParams, pStTipUsua, pStCodUsua, out pDataOut);
+                object[] vData;
+                com.BuscarPathProgramaArreglo(vDatos, pStParams, pStTipUsua, pStCodUsua, out vData);
 
-                pDataOUT = pDataOut;
+                pDataOUT = vData;
             }
             catch (FaultException p_eflt)
             {
@@ -621,8 +621,7 @@ namespace KNmRhituBD
                 // pDataIN must be an object array. A wrong type is reported as a COMException.
                 object[] vDatos = (object[])pDataIN;
 
-                int value = com.GenerarRMT(vDatos);
-                return value;
+                return com.GenerarRMT(vDatos);
             }
             catch (FaultException p_eflt)
             {
