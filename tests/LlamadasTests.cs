@@ -10,11 +10,11 @@ namespace KNmRhituBD.Tests
     /// <summary>
     /// Un caso por cada llamada de KNmRhitu contra el stand-in, y sus caminos de error.
     /// </summary>
-    public class TrabajosTests : ConServidor
+    public class LlamadasTests : ConServidor
     {
         private object propietario;
 
-        public TrabajosTests() : base(8611) { }
+        public LlamadasTests() : base(8611) { }
 
         private static DataTable Tabla(object xml)
         {
